@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
-using Telbetor;
+using Ketchapp;
 using UnityEngine.UI;
 using System.Linq;
 using TapticPlugin;
@@ -150,7 +150,7 @@ public class GameController : MonoBehaviour
 
     public void AdsRemoved () {
         if (Application.platform == RuntimePlatform.IPhonePlayer) {
-            TelbetorPromo.RemoveSquare();
+            KetchappPromo.RemoveSquare();
         }
         noAdsButton.SetActive(false);
         gameoverUI_noAdsButton.SetActive(false);
@@ -844,8 +844,8 @@ public class GameController : MonoBehaviour
     public void WinRoutine () {
         restartButton.GetComponent<Button>().interactable = false;
 
-        if (Application.platform == RuntimePlatform.IPhonePlayer && CustomUtils.AdsEnabled() && levelNumber % GlobalManager.GetInstance().levelsPerTelbetorSquare == 0 && !isPlayingBonus) {
-            TelbetorPromo.ShowSquare(telbetorSquarePos.transform.position, Camera.main);
+        if (Application.platform == RuntimePlatform.IPhonePlayer && CustomUtils.AdsEnabled() && levelNumber % GlobalManager.GetInstance().levelsPerKetchappSquare == 0 && !isPlayingBonus) {
+            KetchappPromo.ShowSquare(telbetorSquarePos.transform.position, Camera.main);
         }
 
         Camera.main.orthographicSize = 4.5f / cameraSizeAspectMultiplier;
@@ -985,9 +985,9 @@ public class GameController : MonoBehaviour
         }
 
         if (Application.platform == RuntimePlatform.IPhonePlayer && CustomUtils.AdsEnabled()) {
-            TelbetorPromo.RemoveSquare();
-            if (levelNumber % GlobalManager.GetInstance().levelsPerTelbetorSquare == 0) {
-                TelbetorPromo.FetchSquare();
+            KetchappPromo.RemoveSquare();
+            if (levelNumber % GlobalManager.GetInstance().levelsPerKetchappSquare == 0) {
+                KetchappPromo.FetchSquare();
             }
         }
 
@@ -1082,7 +1082,7 @@ public class GameController : MonoBehaviour
             if(Input.GetMouseButtonDown(0) && uiInputAllowed || levelNumber <= 3) {
                 if(!shopUI.activeSelf && menuUI.activeSelf) {
                     if(Application.platform == RuntimePlatform.IPhonePlayer && levelNumber > 3) {
-                        GlobalManager.GetInstance().LockTelbetorPromo();
+                        GlobalManager.GetInstance().LockKetchappPromo();
                     }
                     menuUI.SetActive(false);
                     Analytics.LevelStartEvent(m_currentLevel);
