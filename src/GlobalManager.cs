@@ -182,6 +182,8 @@ public class GlobalManager : KetchappCallbackBehaviour
         {
             tenjin.OptIn();
             GameAnalyticsSDK.GameAnalytics.Initialize();
+            Analytics.Initialize();
+            Analytics.ApplicationStartEvent();
             // Remote values arrive asynchronously; GAConfigReceived applies them when the config
             // updates.
             GameAnalyticsSDK.GameAnalytics.OnCommandCenterUpdatedEvent += GAConfigReceived;
@@ -203,6 +205,7 @@ public class GlobalManager : KetchappCallbackBehaviour
         tenjin.Connect();
 
         CustomUtils.InitAds();
+        CustomUtils.InitGameCenter();
 
         // The banner is shown a tenth of a second later rather than right after ad initialization.
         Invoke("ShowBanner", 0.1f);

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using System.Collections;
+using Unity.Notifications;
 
 /// <summary>
 /// Creates one persistent host object whose Awake asks for permission and schedules reminders.
@@ -76,20 +77,26 @@ public class NotificationBoss : MonoBehaviour
 
     public static void RequestPermission()
     {
-        
+        NotificationCenter.RequestAuthorization();
     }
 
+    // A reminder a day later.
     public static void ScheduleNotification()
     {
-        
+        NotificationCenter.Schedule(new Notification
+        {
+            Text = m_TextOptions[Random.Range(0, m_TextOptions.Count)],
+            FireTime = System.DateTime.Now.AddHours(24)
+        });
     }
 
     public static bool IsAllowedToNotify()
     {
-        return false;
+        return NotificationCenter.IsAuthorized();
     }
 
     public static void ClearAndCancelAllNotifications()
     {
+        NotificationCenter.CancelAll();
     }
 }
