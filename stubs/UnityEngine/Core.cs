@@ -91,7 +91,7 @@ public sealed class GameObject : Object
         for (var t = s.GetType(); t != typeof(Component); t = t.BaseType)
             foreach (var f in t.GetFields(MonoBehaviour.All))
             {
-                if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                if (f.IsDefined(typeof(NonSerializedAttribute))) continue;
                 var v = f.GetValue(s);
                 if (v is Array a) v = a.Clone();
                 else if (v is IList && v.GetType().IsGenericType) v = Activator.CreateInstance(v.GetType(), v);
@@ -119,9 +119,9 @@ public class Transform : Component
     public Vector3 localPosition { get => m_p; set => m_p = value; }
     public Quaternion localRotation { get => m_r; set => m_r = value; }
     public Vector3 localScale { get => m_s; set => m_s = value; }
-    public Vector3 lossyScale => parent == null ? m_s : Vector3.Scale(parent.lossyScale, m_s);
-    public Vector3 position { get => parent == null ? m_p : parent.TransformPoint(m_p); set => m_p = parent == null ? value : parent.InverseTransformPoint(value); }
-    public Quaternion rotation { get => parent == null ? m_r : parent.rotation * m_r; set => m_r = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
+    public Vector3 lossyScale => parent ? Vector3.Scale(parent.lossyScale, m_s) : m_s;
+    public Vector3 position { get => parent ? parent.TransformPoint(m_p) : m_p; set => m_p = parent ? parent.InverseTransformPoint(value) : value; }
+    public Quaternion rotation { get => parent ? parent.rotation * m_r : m_r; set => m_r = parent ? Quaternion.Inverse(parent.rotation) * value : value; }
     public Vector3 TransformPoint(Vector3 p) { p = m_p + m_r * Vector3.Scale(m_s, p); return parent ? parent.TransformPoint(p) : p; }
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(m_r) * ((parent ? parent.InverseTransformPoint(p) : p) - m_p), m_s);
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
