@@ -103,7 +103,7 @@ public static class Player
         }
         else {
             b.onClick.Invoke();
-            Frames(1);
+            Frames(2);
         }
     }
 
@@ -114,6 +114,14 @@ public static class Player
         }
         foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) {
             AddText(sb, t.gameObject.name, t.text);
+        }
+        foreach (LineRenderer l in Object.FindObjectsOfType<LineRenderer>()) {
+            if (l.positionCount > 0) {
+                sb.Append("\nline " + l.gameObject.name + ":");
+                for (int i = 0; i < l.positionCount; i++) {
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.##} {1:0.##})", l.GetPosition(i).x, l.GetPosition(i).y));
+                }
+            }
         }
         foreach (Button b in Object.FindObjectsOfType<Button>()) {
             sb.Append("\nbutton " + b.gameObject.name + (b.interactable ? "" : " (disabled)"));
@@ -222,7 +230,7 @@ public static class GameScene
         C<Image>("gemIcon", gems);
         C<Image>("gem", Txt("rewardGems", gems, "", true, typeof(TextCounterController)).gameObject);
         gc.gameoverUI_noAdsButton = Btn("gameoverUI_noAdsButton", over, gc.TryRemoveAds, false);
-        gc.gameoverRestartButton = Btn("gameoverRestartButton", over, gc.GameoverAction, false);
+        gc.gameoverRestartButton = Btn("gameoverRestartButton", play, gc.GameoverAction, false);
         gc.gameoverClaimButton = Btn("gameoverClaimButton", over, gc.GameoverAction, false);
         gc.gameoverClaimMoreButton = Btn("gameoverClaimMoreButton", over, gc.TryGetMoreGems, false);
         gc.gameoverNoThanksButton = Btn("gameoverNoThanksButton", over, gc.GameoverAction, false);
