@@ -36,6 +36,8 @@ public class Analytics {
 			public int levelPercentage;
 		}
 
+		static private string m_DataFilePath;
+
 		static string m_UUID = null;
 		static bool m_Initialized;
 		static bool m_SuppressEditor;
@@ -64,6 +66,7 @@ public class Analytics {
 		{
 			m_SuppressEditor = suppressEditor;
 			m_LoggingEnabled = logging;
+			m_DataFilePath = Path.Combine(Application.persistentDataPath, "analytics.json");
 			if (!PlayerPrefs.HasKey("analytics_uuid"))
 				PlayerPrefs.SetString("analytics_uuid", Guid.NewGuid().ToString());
 			m_UUID = PlayerPrefs.GetString("analytics_uuid");
@@ -78,7 +81,7 @@ public class Analytics {
 
 		static string DataFilePath()
 		{
-			return Path.Combine(Application.persistentDataPath, "analytics.json");
+			return m_DataFilePath;
 		}
 
 		static string BatchJson()
