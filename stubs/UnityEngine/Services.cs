@@ -100,7 +100,7 @@ public static class PlayerPrefs
 
 public static class Social
 {
-    class User : ILocalUser { public void Authenticate(Action<bool> callback) { callback(false); } }
+    class User : ILocalUser { public void Authenticate(Action<bool> callback) { Debug.Log("Social: authenticate"); callback(false); } }
     public static ILocalUser localUser { get; } = new User();
 }
 
