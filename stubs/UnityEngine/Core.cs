@@ -124,7 +124,6 @@ public class Transform : Component
     public Quaternion rotation { get => parent ? parent.rotation * m_r : m_r; set => m_r = parent ? Quaternion.Inverse(parent.rotation) * value : value; }
     public Vector3 TransformPoint(Vector3 p) { p = m_p + m_r * Vector3.Scale(m_s, p); return parent ? parent.TransformPoint(p) : p; }
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(m_r) * ((parent ? parent.InverseTransformPoint(p) : p) - m_p), m_s);
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
     public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
     public void RotateAround(Vector3 point, Vector3 axis, float angle)
     {

@@ -99,9 +99,7 @@ public struct Color
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new Color(1, 1, 1);
-    public static Color black => new Color(0, 0, 0);
     public static Color green => new Color(0, 1, 0);
-    public static Color clear => new Color(0, 0, 0, 0);
     public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
     public static void RGBToHSV(Color c, out float h, out float s, out float v)
     {
@@ -128,7 +126,7 @@ public static class ColorUtility
 
 public static class Mathf
 {
-    public const float PI = (float)Math.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
+    public const float PI = (float)Math.PI, Deg2Rad = PI / 180;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float Clamp(float v, float a, float b) => v < a ? a : v > b ? b : v;
     public static int Clamp(int v, int a, int b) => v < a ? a : v > b ? b : v;
@@ -140,13 +138,11 @@ public static class Mathf
     public static float Abs(float v) => Math.Abs(v);
     public static int Abs(int v) => Math.Abs(v);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
     public static float Repeat(float t, float l) => Clamp(t - (float)Math.Floor(t / l) * l, 0, l);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
 }
 
 public static class Random
@@ -190,9 +186,7 @@ public struct Rect
 {
     public float x, y, width, height;
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public float xMin => x;
     public float yMin => y;
-    public float xMax => x + width;
     public float yMax => y + height;
 }
 }

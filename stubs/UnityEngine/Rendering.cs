@@ -58,7 +58,6 @@ public class LineRenderer : Renderer
     public int positionCount { get => m_p.Length; set => Array.Resize(ref m_p, value); }
     public void SetPosition(int i, Vector3 p) { m_p[i] = p; }
     public Vector3 GetPosition(int i) => m_p[i];
-    public void SetPositions(Vector3[] a) { Array.Copy(a, m_p, Math.Min(a.Length, m_p.Length)); }
     public int GetPositions(Vector3[] a) { int n = Math.Min(a.Length, m_p.Length); Array.Copy(m_p, a, n); return n; }
     public override Bounds bounds => Box(useWorldSpace ? m_p : m_p.Select(transform.TransformPoint));
 }
@@ -135,11 +134,8 @@ public class ParticleSystem : Component
     internal bool m_on = true;
     internal Burst[] m_bursts = new Burst[0];
     public EmissionModule emission => new EmissionModule { s = this };
-    public bool isPlaying { get; private set; }
-    public int particleCount { get; private set; }
-    public void Play() { isPlaying = true; }
-    public void Stop() { isPlaying = false; }
-    public void Emit(int n) { particleCount += n; }
+    public void Play() { }
+    public void Emit(int n) { }
 }
 
 public class TextMesh : Component { public string text; public Color color = Color.white; }
@@ -153,7 +149,6 @@ public class Animator : Behaviour
     public float speed = 1;
     public void Play(string s, int layer = -1, float time = 0) { m_state = s; }
     public void SetBool(string n, bool v) { m_b[n] = v; }
-    public bool GetBool(string n) { bool v; m_b.TryGetValue(n, out v); return v; }
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { n = m_state };
 }
 }

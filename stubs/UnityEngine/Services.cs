@@ -13,7 +13,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
-public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
+public enum RuntimePlatform { IPhonePlayer, Android }
 public enum KeyCode { None, Space }
 
 public class UnityException : Exception { public UnityException(string m) : base(m) { } }
@@ -23,7 +23,6 @@ public class HideInInspector : Attribute { }
 public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 public class CreateAssetMenuAttribute : Attribute { public string menuName; }
-public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
 public static class Application
 {
@@ -64,8 +63,6 @@ public static class Input
 public static class Debug
 {
     public static void Log(object m) { Console.WriteLine(m); }
-    public static void LogWarning(object m) { Console.WriteLine(m); }
-    public static void LogError(object m) { Console.WriteLine(m); }
 }
 
 public static class JsonUtility
@@ -93,7 +90,6 @@ public static class PlayerPrefs
     public static void SetFloat(string k, float v) { D[k] = "f" + v.ToString("R", C); }
     public static void SetString(string k, string v) { D[k] = "s" + v; }
     public static bool HasKey(string k) => D.ContainsKey(k);
-    public static void DeleteKey(string k) { D.Remove(k); }
     public static void DeleteAll() { D.Clear(); }
     public static void Save() { File.WriteAllText(P, JsonSerializer.Serialize(D)); }
 }

@@ -25,7 +25,6 @@ public class UnityEvent
 {
     UnityAction m_a;
     public void AddListener(UnityAction a) { m_a += a; }
-    public void RemoveAllListeners() { m_a = null; }
     public void Invoke() { if (m_a != null) m_a(); }
 }
 }
