@@ -9,7 +9,7 @@ using Xunit;
 public class AnalyticsTests
 {
     [Fact]
-    public void QueuedEventsReachTheServerOnceItIsThereAndLeaveTheQueue () {
+    public async System.Threading.Tasks.Task QueuedEventsReachTheServerOnceItIsThereAndLeaveTheQueue () {
         Game.Fresh(analyticsUrl: "http://127.0.0.1:1/events");
         Game.Start();
         Settle();
@@ -26,7 +26,7 @@ public class AnalyticsTests
             Game.Run("pause");
             Settle();
             Assert.Contains("\"events\":[]", File.ReadAllText(data));
-            string stored = new HttpClient().GetStringAsync(url).Result;
+            string stored = await new HttpClient().GetStringAsync(url);
             Assert.Contains("application_start", stored);
             Assert.Contains("application_pause", stored);
         }
