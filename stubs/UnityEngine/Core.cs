@@ -22,17 +22,14 @@ public class Object
     public static void Destroy(Object o) { if (Alive(o)) EngineHost.s_kill.Add(o); }
     public static void DontDestroyOnLoad(Object o) { (o as GameObject ?? ((Component)o).gameObject).m_keep = true; }
     public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.s_objs.Where(g => g.activeInHierarchy).SelectMany(g => g.m_comps).OfType<T>().ToArray();
-    public static T Instantiate<T>(T o, Transform parent) where T : Object
+    public static GameObject Instantiate(GameObject g, Transform parent)
     {
-        var c = o as Component;
-        var g = c != null ? c.gameObject : o as GameObject;
-        if (g == null) return (T)o.MemberwiseClone();
         var n = g.Clone(parent ? parent.gameObject : null);
         if (!parent) n.name += "(Clone)";
         if (n.activeInHierarchy) n.WakeAll();
-        return (T)(c != null ? n.m_comps[g.m_comps.IndexOf(c)] : (Object)n);
+        return n;
     }
-    public static T Instantiate<T>(T o) where T : Object => Instantiate(o, null);
+    public static GameObject Instantiate(GameObject g) => Instantiate(g, null);
 }
 
 public sealed class GameObject : Object
@@ -55,7 +52,6 @@ public sealed class GameObject : Object
         foreach (var k in m_kids.ToArray()) if (k.m_active) k.WakeAll();
     }
     public T GetComponent<T>() => m_comps.OfType<T>().FirstOrDefault();
-    public Component GetComponent(Type t) => m_comps.FirstOrDefault(t.IsInstanceOfType);
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public Component AddComponent(Type t)
     {
@@ -202,18 +198,14 @@ public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour b;
     internal IEnumerator e;
-    internal object w;
     internal float t;
     internal int f;
-    internal bool done;
-    internal bool Due => f < EngineHost.s_frame && Time.time >= t && !(w is AsyncOperation a && !a.isDone) && !(w is Coroutine c && !c.done);
+    internal bool Due => f < EngineHost.s_frame && Time.time >= t;
     internal void Step()
     {
-        if (!e.MoveNext()) { done = true; return; }
-        w = e.Current;
+        if (!e.MoveNext()) return;
         f = EngineHost.s_frame;
-        t = w is WaitForSeconds s ? Time.time + s.s : 0;
-        if (w is IEnumerator i) w = b.StartCoroutine(i);
+        t = e.Current is WaitForSeconds s ? Time.time + s.s : 0;
         EngineHost.s_co.Add(this);
     }
 }

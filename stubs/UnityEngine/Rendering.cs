@@ -140,15 +140,10 @@ public class ParticleSystem : Component
 
 public class TextMesh : Component { public string text; public Color color = Color.white; }
 
-public struct AnimatorStateInfo { internal string n; public bool IsName(string s) => s == n; }
-
 public class Animator : Behaviour
 {
-    string m_state;
-    Dictionary<string, bool> m_b = new Dictionary<string, bool>();
     public float speed = 1;
-    public void Play(string s, int layer = -1, float time = 0) { m_state = s; }
-    public void SetBool(string n, bool v) { m_b[n] = v; }
-    public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { n = m_state };
+    public void Play(string s, int layer = -1, float time = 0) { }
+    public void SetBool(string n, bool v) { }
 }
 }

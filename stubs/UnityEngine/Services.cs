@@ -14,14 +14,13 @@ using UnityEngine.SocialPlatforms;
 namespace UnityEngine
 {
 public enum RuntimePlatform { IPhonePlayer, Android }
-public enum KeyCode { None, Space }
+public enum KeyCode { Space }
 
 public class UnityException : Exception { public UnityException(string m) : base(m) { } }
 
 public class SerializeField : Attribute { }
 public class HideInInspector : Attribute { }
 public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 public class CreateAssetMenuAttribute : Attribute { public string menuName; }
 
 public static class Application
@@ -126,7 +125,7 @@ public class UploadHandler { internal byte[] m_data; }
 public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { m_data = data; } }
 public class DownloadHandler { public string text { get; internal set; } }
 public class DownloadHandlerBuffer : DownloadHandler { }
-public class UnityWebRequestAsyncOperation : AsyncOperation { public UnityWebRequest webRequest; }
+public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
 public class UnityWebRequest : IDisposable
 {
@@ -135,7 +134,6 @@ public class UnityWebRequest : IDisposable
     string m_url, m_method;
     public UploadHandler uploadHandler;
     public DownloadHandler downloadHandler;
-    public string error { get; private set; }
     public long responseCode { get; private set; }
     public bool isNetworkError { get; private set; }
     public bool isHttpError => responseCode >= 400;
@@ -143,7 +141,7 @@ public class UnityWebRequest : IDisposable
     public void SetRequestHeader(string name, string value) { m_h[name] = value; }
     public UnityWebRequestAsyncOperation SendWebRequest()
     {
-        var op = new UnityWebRequestAsyncOperation { webRequest = this, m_task = Send() };
+        var op = new UnityWebRequestAsyncOperation { m_task = Send() };
         EngineHost.s_ops.Add(op);
         return op;
     }
@@ -159,9 +157,8 @@ public class UnityWebRequest : IDisposable
             responseCode = (long)r.StatusCode;
             var body = await r.Content.ReadAsStringAsync().ConfigureAwait(false);
             if (downloadHandler != null) downloadHandler.text = body;
-            if (isHttpError) error = "HTTP/1.1 " + responseCode;
         }
-        catch (Exception e) { isNetworkError = true; error = e.Message; }
+        catch (Exception) { isNetworkError = true; }
     }
     public void Dispose() { }
 }
