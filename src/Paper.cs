@@ -162,8 +162,15 @@ public class Paper : MonoBehaviour
             var mesh = p.GetComponent<MeshFilter>().sharedMesh;
             var v = mesh.vertices;
             var tri = mesh.triangles;
+            // Grown by a hair around their centre: a point on an edge two triangles share (the
+            // sheet's diagonal, a crease) would otherwise fall outside both by rounding.
             for (int i = 0; i < tri.Length; i += 3) {
-                result.Add(new[] { t.TransformPoint(v[tri[i]]), t.TransformPoint(v[tri[i + 1]]), t.TransformPoint(v[tri[i + 2]]) });
+                var corners = new[] { t.TransformPoint(v[tri[i]]), t.TransformPoint(v[tri[i + 1]]), t.TransformPoint(v[tri[i + 2]]) };
+                var centre = (corners[0] + corners[1] + corners[2]) / 3;
+                for (int k = 0; k < 3; k++) {
+                    corners[k] += (corners[k] - centre).normalized * 0.0001f;
+                }
+                result.Add(corners);
             }
         }
         return result;

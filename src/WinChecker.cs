@@ -78,7 +78,10 @@ public class WinChecker
         var row = new List<int>();
         int both = 0, any = 0;
         for (int y = 0; y < m_height; y++) {
-            float py = min.y + (y + 0.5f) * size.y / m_height;
+            // Rows sit 0.35 of a cell up, columns at the centres: then no sample lies on an
+            // edge along an axis or a diagonal of the box or of its halves, where goal and paper
+            // could be told apart by rounding alone.
+            float py = min.y + (y + 0.35f) * size.y / m_height;
             row.Clear();
             for (int i = 0; i < tris.Count; i++) {
                 if (lo[i].y <= py && py <= hi[i].y) {

@@ -13,7 +13,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void RewardLosesATenthPerPointUnder100ClampedAt98 () {
+    public void RewardLosesATenthPerPointUnder100ClampedAt98AndAnExactFoldGrabbedOnTheDiagonalScores100 () {
         Game.Fresh();
         Game.Start();
         string s = Game.Run("drag 1 0.005 -1 -0.005", "wait 2");
@@ -24,6 +24,14 @@ public class RuleTests
         s = Game.Run("drag 1 0 -1.1 0", "wait 2");
         Assert.Contains("acc: 90%", s);
         Assert.Contains("rewardGems: 40", s);
+        // Level 2: grabbed on the sheet's diagonal, the top-right half lies exactly on the triangle.
+        Game.Fresh();
+        PlayerPrefs.SetInt("level", 2);
+        PlayerPrefs.SetInt("LevelPack_tutorial_LevelIndex", 1);
+        Game.Start();
+        s = Game.Run("drag 1.2 1.2 -1.2 -1.2", "wait 2");
+        Assert.Contains("acc: 100%", s);
+        Assert.Contains("rewardGems: 50", s);
     }
 
     [Fact]
