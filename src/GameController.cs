@@ -1072,7 +1072,7 @@ public class GameController : MonoBehaviour
         // play input.
         bool uiInputAllowed = EventSystem.current != null && EventSystem.current.currentSelectedGameObject == null;
 
-        if (folds == 0 && uiInputAllowed && Input.GetMouseButtonDown(0)) {
+        if (folds == 0 && m_levelFailed && uiInputAllowed && Input.GetMouseButtonDown(0)) {
             FailRoutine();
         }
 

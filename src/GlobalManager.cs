@@ -98,7 +98,7 @@ public class GlobalManager : KetchappCallbackBehaviour
                     if (PlayerPrefs.GetInt("skin") == 4)
                         PlayerPrefs.SetString("skin", "Newspaper");
                     if (PlayerPrefs.GetInt("skin") == 5)
-                        PlayerPrefs.SetString("skin", "Paper");
+                        PlayerPrefs.SetString("skin", "Cloth");
                     if (PlayerPrefs.GetInt("skin") == 6)
                         PlayerPrefs.SetString("skin", "Candy");
                     if (PlayerPrefs.GetInt("skin") == 7)

@@ -77,9 +77,9 @@ public class LevelPack : ScriptableObject
             }
             else
             {
-                // Index stays below levels.Count here only when the pack is unfinished; a finished
-                // non-looped pack gives an index equal to Count.
-                return levels[levelIndex];
+                // A finished non-looped pack gives an index equal to Count, which wraps to the first
+                // level as in the randomized order.
+                return levels[levelIndex % levels.Count];
             }
         }
     }

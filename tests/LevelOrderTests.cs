@@ -40,6 +40,7 @@ public class LevelOrderTests
         tut.SwitchToNextLevel();
         Assert.Equal(3, PlayerPrefs.GetInt("LevelPack_tutorial_LevelIndex"));
         Assert.True(tut.IsFinished());
+        Assert.Same(tut.levels[0], tut.GetCurrentLevel());
         Assert.False(tut.IsExceededLoop());
         Assert.True(main.IsExceededLoop());
         Assert.False(main.IsFinished());

@@ -14,7 +14,10 @@ public class LevelTests
         s = Game.Run(a);
         Assert.Contains("text outOfMovesLabel: out of moves!", s);
         Assert.DoesNotContain("complete!", s);
-        s = Game.Run("press gameoverRestartButton", "wait 0.1", "drag 1 0 -1 0", "wait 2");
+        s = Game.Run("press gameoverRestartButton", "wait 0.1", "drag 1.5 1.5 1.2 1.2", "drag 1.5 -1.5 1.2 -1.2", "drag 1.5 0 1.3 0", "drag 1.3 0 1.1 0");
+        Assert.DoesNotContain("complete!", s);
+        s = Game.Run("drag 1 0 -1 0", "wait 2", "tap 0 0");
+        Assert.DoesNotContain("out of moves!", s);
         Assert.Contains("level 1 complete!", s);
         Assert.Contains("rewardGems: 50", s);
         s = Game.Run("press gameoverClaimButton", "wait 2");
